@@ -1,0 +1,3 @@
+// キャラクタがぶれる
+public class CharacterVibratingEffect : NEffect<CharacterVibratingEffect> {
+}

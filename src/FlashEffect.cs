@@ -1,0 +1,3 @@
+// 画面のフラッシュ
+public class FlashEffect : NEffect<FlashEffect> {
+}

@@ -1,0 +1,3 @@
+// テキストの文字がぶれる
+public class TextVibratingEffect : NEffect<TextVibratingEffect> {
+}
