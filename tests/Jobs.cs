@@ -24,7 +24,7 @@ public class Jobs {
 
 	static string Until(Func<string, bool> done) {
 		string screen = null;
-		for (int i = 0; i < 3000; i++) {
+		for (int i = 0; i < 1000; i++) {
 			screen = Engine.Frame();
 			if (done(screen)) return screen;
 			Thread.Sleep(1);
