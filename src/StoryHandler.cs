@@ -799,7 +799,7 @@ public class StoryHandler : MonoBehaviour {
 		AssignTextureOnGameObject(BackgroundObj, LoadingImage);
 		ClearTextImages();
 		ClearTextures();
-		Option.ChangeAuto2Manual();
+		ChangeAuto2Manual();
 		_TextDialog.Write(string.Empty);
 		_TextDialog.StreamSpeed = Option.CurrentSpeedValue;
 		_MenuDialog.Hide();
