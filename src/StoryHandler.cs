@@ -298,9 +298,11 @@ public class StoryHandler : MonoBehaviour {
 		yield return 0;
 
 		// 自由再生エンドはここでポップアップ
-		NLoveDialog.Singleton().Show(_Config.Score, _Config.BranchScore);
-		while (NLoveDialog.Singleton().IsShowing()) {
-			yield return 0;
+		if (_Config.IsFreePlayEnd) {
+			NLoveDialog.Singleton().Show(_Config.Score, _Config.BranchScore);
+			while (NLoveDialog.Singleton().IsShowing()) {
+				yield return 0;
+			}
 		}
 	}
 

@@ -45,11 +45,10 @@ public class Jobs {
 		_Handler.Load("{\"base_url\":\"" + _BaseUrl + "\",\"dlap_uid\":\"u1\",\"debug\":false,\"gstory_type_id\":\"1\",\"scenario_id\":\"" + scenario + "\"" + more + "}");
 	}
 
-	// Loads, closes the love dialog and waits for the whole first line.
+	// Loads and waits for the whole first line.
 	static string Start(string scenario, string firstLine, string more = "") {
 		Load(scenario, more);
-		Until(s => s.Contains("[OK]"));
-		return Press("OK", "|" + firstLine + "|");
+		return Until(s => s.Contains("|" + firstLine + "|"));
 	}
 
 	[Fact]
@@ -64,7 +63,8 @@ public class Jobs {
 		Load("110000011");
 		string streaming = Until(s => s.Contains("|Spr"));
 		Assert.DoesNotContain("Spring came early.", streaming);
-		string first = Press("OK", "|Spring came early.|");
+		string first = Until(s => s.Contains("|Spring came early.|"));
+		Assert.DoesNotContain("[OK]", first);
 		Assert.Contains("character left: a\ncharacter right: b", first);
 		Assert.Contains("accessory back: acc1", first);
 		Engine.Click("");
@@ -111,9 +111,8 @@ public class Jobs {
 		Start("110000012", "Which way?");
 		Press("", "[Go right]");
 		Press("Go right", "|The right path was loud.|");
-		Press("", "love 3 / branch 1");
 		Engine.Intent = null;
-		Press("OK", "|The end of spring.|");
+		Press("", "|The end of spring.|");
 		Press("", "love 12 / branch 1");
 		Engine.Click("OK");
 		Until(s => Engine.Intent!=null);
@@ -175,10 +174,9 @@ public class Jobs {
 	public void DebugWindowLoadsByIdsAndShowsInfo() {
 		Start("110000012", "Which way?", ",\"debug\":true");
 		Press("110000012=110000011", "{110000011}");
-		Press("load", "[OK]");
+		Press("load", "|Spring came early.|");
 		string info = Press("info", "CachingApiClient: seed=" + _BaseUrl);
 		Assert.Contains("\"scenario_id\":\"110000011\"", info);
 		Assert.Contains("v01.wav", info);
-		Press("OK", "|Spring came early.|");
 	}
 }
