@@ -605,8 +605,7 @@ public class StoryHandler : MonoBehaviour {
 	// バンド内の一行を設定
 	private void AssignStoryLine(VStory.Text text) {
 		// Requires 0 <= _LineNo < text.Lines.Length. A band with no lines throws here.
-		string str = text.Lines[_LineNo];
-		_TextDialog.WriteByStreming(str);
+		_TextDialog.WriteByStreming(text.Lines[_LineNo]);
 	}
 	
 	// オプションから色々変更
@@ -616,7 +615,7 @@ public class StoryHandler : MonoBehaviour {
 		if (m is SelectMessage) {
 			SelectMessage message = m as SelectMessage;
 			// The chosen branch becomes the current band, and its text is shown right away.
-			_StoryPlayer.SwitchChoice((message as SelectMessage).SelectedIndex);
+			_StoryPlayer.SwitchChoice(message.SelectedIndex);
 			AssignStoryText(_StoryPlayer.CurrentBand as VStory.Text);
 		}
 		// オプションメッセージ
@@ -717,8 +716,7 @@ public class StoryHandler : MonoBehaviour {
 				// The texture is scaled to the background height and centered. For example, a
 				// 480x640 texture with a background height of 960 gives s=1.5, size 720x960,
 				// x=-360 and y=-480.5.
-				float r = config.BackgroundRect.height;
-				float s = r / t.height;
+				float s = config.BackgroundRect.height / t.height;
 				Rect cusRect = obj.GetComponent<GUITexture>().pixelInset;
 				cusRect.x = -0.5f * t.width * s;
 				cusRect.y = -0.5f * t.height * s - 0.5f;
