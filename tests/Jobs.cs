@@ -95,14 +95,16 @@ public class Jobs {
 
 	[Fact]
 	public void DownloadsAScenarioIntoTheCacheAndPreDownloadsTheSet() {
-		// lets a pre-download of an earlier test end first
-		Thread.Sleep(300);
-		string file = Path.Combine(_Cache, "1", "110000012.ss");
-		if (File.Exists(file)) File.Delete(file);
+		// 110000011's pre-download of the set ends before both files leave the cache
+		Start("110000011", "Spring came early.");
+		string file = Path.Combine(_Cache, "1", "110000012.ss"), other = Path.Combine(_Cache, "1", "110000013.ss");
+		Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.Exists(other), 10000));
+		File.Delete(file);
+		File.Delete(other);
 		Load("110000012");
 		Assert.Contains("Now Loading", Engine.Frame());
 		Until(s => s.Contains("|Which way?|") && !s.Contains("Now Loading"));
-		Until(s => File.Exists(Path.Combine(_Cache, "1", "110000013.ss")));
+		Assert.True(SpinWait.SpinUntil(() => File.Exists(other), 10000));
 		Assert.False(File.Exists(file));
 	}
 
