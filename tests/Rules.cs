@@ -4,7 +4,7 @@ using System.Text;
 using Vapl;
 using Xunit;
 
-// The rules that the jobs rest on.
+// The rules of the config, the player and the downloader that the story screen rests on.
 public class Rules {
 	[Fact]
 	public void ConfigParsesMergesAndClearsTheScenario() {

@@ -6,12 +6,12 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Each job through StoryHandler as the example joins it, with the story server stand-in on loopback.
-public class Jobs {
+// What the story screen does, through StoryHandler as the example joins it, with the story server stand-in on loopback.
+public class StoryScreen {
 	static StoryHandler _Handler;
 	static string _BaseUrl, _Cache, _FirstScreen;
 
-	static Jobs() {
+	static StoryScreen() {
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
 		_BaseUrl = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
